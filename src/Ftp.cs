@@ -63,8 +63,8 @@ public class Ftp : IDisposable
     }
 
     /// <summary>
-    /// Unlike the config constructor, this one skips Validate and starts the keep-alive timer even
-    /// when keepAliveInterval is 0, in which case UseKeepAlive returns without creating it.
+    /// Unlike the config constructor, this one starts the keep-alive timer even when
+    /// keepAliveInterval is 0, in which case UseKeepAlive returns without creating it.
     /// </summary>
     public Ftp(string host, string username, string password, int keepAliveInterval = 5)
     {
@@ -72,6 +72,7 @@ public class Ftp : IDisposable
         {
             Host = host, Username = username, Password = password, KeepAliveInterval = keepAliveInterval
         };
+        _config.Validate();
         _client = Connect();
         UseKeepAlive(keepAliveInterval);
     }
@@ -98,10 +99,10 @@ public class Ftp : IDisposable
 
         try
         {
-            // Sets the working folder before connecting, so a relative remote path is resolved
+            // Connects, then sets the working folder, so a relative remote path is resolved
             // against RemoteFolder.
-            client.SetWorkingDirectory(_config.RemoteFolder);
             client.AutoConnect();
+            client.SetWorkingDirectory(_config.RemoteFolder);
             OnConnected?.Invoke(this, EventArgs.Empty);
         }
         catch (Exception ex)
@@ -118,8 +119,8 @@ public class Ftp : IDisposable
     }
 
     /// <summary>
-    /// Interval is in seconds. Calling again while a timer exists only restarts it, so a new
-    /// interval is recorded in the config but the running timer keeps its old period.
+    /// Interval is in seconds. Calling again while a timer exists gives it the new period and
+    /// restarts it.
     /// </summary>
     public void UseKeepAlive(int interval = 5)
     {
@@ -128,17 +129,17 @@ public class Ftp : IDisposable
         if (interval == 0)
             return;
 
-        // 如果已有计时器，直接启动它
+        // 如果已有计时器，更新间隔后启动它
         if (_timer != null)
         {
+            _timer.Interval = interval * 1000;
             _timer.Start();
             return;
         }
 
         // 初始化计时器
         _timer = new(interval * 1000);
-        // Runs on a thread-pool thread; every exception is swallowed, so OnKeepAliveFailed and
-        // OnDisconnected are never raised from here.
+        // Runs on a thread-pool thread; an exception raises OnKeepAliveFailed and is swallowed.
         _timer.Elapsed += (_, _) =>
         {
             try
@@ -146,7 +147,10 @@ public class Ftp : IDisposable
                 // 仅在实际断开时才重新连接
                 if (_client != null && !_client.IsConnected)
                 {
+                    OnDisconnected?.Invoke(this, EventArgs.Empty);
                     _client.AutoConnect();
+                    _client.SetWorkingDirectory(_config.RemoteFolder);
+                    OnConnected?.Invoke(this, EventArgs.Empty);
                     return;
                 }
 
@@ -155,7 +159,7 @@ public class Ftp : IDisposable
             }
             catch (Exception)
             {
-                // ignored
+                OnKeepAliveFailed?.Invoke(this, EventArgs.Empty);
             }
         };
         _timer.Start();
@@ -201,11 +205,17 @@ public class Ftp : IDisposable
 
     public static bool TestConnection(FtpConfig config)
     {
-        // Create can throw if AutoConnect fails, so this returns false only when AutoConnect
-        // returns without connecting.
-        var client = Create(config);
-        var result = client.IsConnected;
-        client.Disconnect();
-        return result;
+        // Returns false when Create throws or AutoConnect returns without connecting.
+        try
+        {
+            var client = Create(config);
+            var result = client.IsConnected;
+            client.Disconnect();
+            return result;
+        }
+        catch (Exception)
+        {
+            return false;
+        }
     }
 }

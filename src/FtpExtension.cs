@@ -30,9 +30,9 @@ public static class FtpExtension
     /// <returns></returns>
     public static string GetLatestFile(this FtpClient client)
     {
-        // Throws IndexOutOfRangeException when the folder holds no files, because the helper then
-        // returns an empty array.
-        return GetLatestNFile(client, 1)[0];
+        // Returns null when the folder holds no files, because the helper then returns an empty
+        // array.
+        return GetLatestNFile(client, 1).FirstOrDefault();
     }
 
     /// <summary>
@@ -105,9 +105,9 @@ public static class FtpExtension
     /// <returns></returns>
     public static string GetLatestFileByExtension(this FtpClient client, string extension)
     {
-        // Throws IndexOutOfRangeException when no file has the extension, since the empty result
-        // has no first element.
-        return GetLatestNFilesByExtension(client, extension, 1)[0];
+        // Returns null when no file has the extension, since the empty result has no first
+        // element.
+        return GetLatestNFilesByExtension(client, extension, 1).FirstOrDefault();
     }
 
     /// <summary>
