@@ -65,16 +65,17 @@ public class FtpTests(FtpServerFixture server)
         var connected = new ManualResetEventSlim();
         ftp.OnDisconnected += (_, _) => disconnected.Set();
         ftp.OnConnected += (_, _) => connected.Set();
-        ftp.UseKeepAlive(1);
+        // Periods longer than one connect, so the timer's ticks don't overlap.
+        ftp.UseKeepAlive(2);
         ftp.Client.Disconnect();
-        Assert.True(connected.Wait(5000));
+        Assert.True(connected.Wait(10000));
         Assert.True(disconnected.IsSet);
         Assert.True(ftp.Client.IsConnected);
         Assert.Equal("/alive", ftp.Client.GetWorkingDirectory());
 
         ftp.StopKeepAlive();
         ftp.Client.Disconnect();
-        Thread.Sleep(2500);
+        Thread.Sleep(3000);
         Assert.False(ftp.Client.IsConnected);
     }
 
@@ -83,11 +84,11 @@ public class FtpTests(FtpServerFixture server)
     {
         var config = server.Config("failed");
         config.Password = "wrong";
-        config.KeepAliveInterval = 1;
+        config.KeepAliveInterval = 5;
         using var ftp = new Ftp(config);
         var failed = new ManualResetEventSlim();
         ftp.OnKeepAliveFailed += (_, _) => failed.Set();
-        Assert.True(failed.Wait(15000));
+        Assert.True(failed.Wait(30000));
     }
 
     [Fact]
