@@ -30,7 +30,7 @@ public class FtpServerFixture : IDisposable
     }
 
     /// <summary>
-    /// Settings for a server folder of the test's own, made empty, with no keep-alive timer.
+    /// Settings for a server folder of the test's own, made if missing, with no keep-alive timer.
     /// </summary>
     public FtpConfig Config(string folder)
     {
