@@ -113,6 +113,7 @@ public class Ftp : IDisposable
             OnError?.Invoke(this, EventArgs.Empty);
         }
 
+        _client?.Dispose();
         _client = client;
 
         return client;
@@ -199,7 +200,16 @@ public class Ftp : IDisposable
         };
 
         var client = new FtpClient(config.Host, config.Username, config.Password, logger: null, config: ftpConfig);
-        client.AutoConnect();
+        try
+        {
+            client.AutoConnect();
+        }
+        catch (Exception)
+        {
+            client.Dispose();
+            throw;
+        }
+
         return client;
     }
 
@@ -208,7 +218,7 @@ public class Ftp : IDisposable
         // Returns false when Create throws or AutoConnect returns without connecting.
         try
         {
-            var client = Create(config);
+            using var client = Create(config);
             var result = client.IsConnected;
             client.Disconnect();
             return result;
