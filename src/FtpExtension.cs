@@ -89,12 +89,10 @@ public static class FtpExtension
             extension = "." + extension;
         }
 
-        var files = client.GetListing()
-                          .Where(i => i.Type == FtpObjectType.File && i.Name.EndsWith(extension, StringComparison.OrdinalIgnoreCase))
-                          .Select(i => i.FullName)
-                          .ToArray();
-
-        return files;
+        return client.GetListing()
+                     .Where(i => i.Type == FtpObjectType.File && i.Name.EndsWith(extension, StringComparison.OrdinalIgnoreCase))
+                     .Select(i => i.FullName)
+                     .ToArray();
     }
     
     /// <summary>
